@@ -154,6 +154,10 @@ namespace Cyrato
 				Assert.All(Get<int[]>(f,"nlistQ"),n=>Assert.Equal(0,n));
 				Assert.All(Get<int[,,]>(f,"pointMax").Cast<int>(),p=>Assert.Equal(0,p));
 				Assert.All(Get<DateTime[,,]>(f,"dateTime").Cast<DateTime>(),d=>Assert.Equal(DateTime.MinValue,d));
+				// チャイムは作業フォルダにあること（Mono の Play は見つからないと別スレッドで落ちる）
+				foreach (string name in new[]{"hajime","seikai","zannen","shuryo","kiroku"}) {
+					Get<System.Media.SoundPlayer>(f,name).Load();
+				}
 			}
 		}
 
@@ -339,6 +343,7 @@ namespace Cyrato
 				// 止まらない値は受け付けない：増やす項は口数まで、マイナスは口数の半分未満
 				Dialog(f,d=>{
 					Num(d,0,0).Value=4;
+					Num(d,0,2).Value=-1;
 					Num(d,1,3).Value=-2;
 					Num(d,2,0).Value=6;
 					Num(d,2,2).Value=2;
@@ -350,7 +355,7 @@ namespace Cyrato
 					Assert.Equal(2,Num(d,2,4).Value);
 					Click(d,"button1");
 				});
-				Assert.Equal(new[,]{{4,1,0,0,0},{1,2,0,-2,0},{6,2,2,4,2}},f.renshuPat);
+				Assert.Equal(new[,]{{4,1,-1,0,0},{1,2,0,-2,0},{6,2,2,4,2}},f.renshuPat);
 				// 練習の問題は renshuPat に従う
 				Start(f,3,0);
 				AssertKakezan(f,(i,c)=>f.renshuPat[0,c]);
