@@ -198,7 +198,7 @@ namespace Cyrato
 			KeyPreview=!KeyPreview;
 
 			// チャイム音声データの読み込み
-			string fn=System.IO.Directory.GetCurrentDirectory();
+			string fn=System.AppDomain.CurrentDomain.BaseDirectory;
 			hajime=new System.Media.SoundPlayer(fn+"\\Hajime.wav");
 			seikai=new System.Media.SoundPlayer(fn+"\\Seikai.wav");
 			zannen=new System.Media.SoundPlayer(fn+"\\Zannen.wav");
@@ -216,7 +216,7 @@ namespace Cyrato
 				for (int k=0; k<3; k++) {
 					for (int l=0; l<3; l++) {
 						for (int m=0; m<5; m++) {
-							dateTime[k,l,m]=DateTime.Parse(sr.ReadLine());
+							DateTime.TryParse(sr.ReadLine(),out dateTime[k,l,m]);
 							pointMax[k,l,m]=int.Parse(sr.ReadLine());
 						}
 					}
@@ -250,7 +250,7 @@ namespace Cyrato
 				System.IO.StreamWriter(sWizeFile,false,
 				System.Text.Encoding.GetEncoding("shift_jis"));
 			// Written in the same order Form1_Load reads it; the date uses the current culture's
-			// format, and DateTime.Parse reads it back.
+			// format, and DateTime.TryParse reads it back.
 			for (int k=0; k<3; k++) {
 				for (int l=0; l<3; l++) {
 					for (int m=0; m<5; m++) {
@@ -643,8 +643,8 @@ namespace Cyrato
 				// Decimal equality compares values, so "0.470" matches 0.47; a wrong answer keeps
 				// the same problem.
 				if (input.Length>0 && decimal.TryParse(input,out value) && value==ansQ[count]) {
+					if (!flagQ[count]) point+=5;
 					flagQ[count]=true;
-					point+=5;
 					seikai.Play();
 					count+=1;
 					// Problem indexes wrap within 0..39.
@@ -723,6 +723,7 @@ namespace Cyrato
 				}
 				g.DrawString(point.ToString()+"点",fnt,Brushes.Black,clw, 0,sf);
 				g.DrawString("("+(count+1).ToString()+")",fnt,Brushes.Black,0, clh);
+				fnt.Dispose();
 			} else {
 				// Records exist only for the three ranked levels.
 				if (level<3) {
@@ -734,8 +735,10 @@ namespace Cyrato
 						string s2=pointMax[level,mode,i].ToString()+"点";
 						g.DrawString(s2,fnt,Brushes.Black,pictureBox1.Width-10,60*i+78,sf);
 					}
+					fnt.Dispose();
 				}
 			}
+			sf.Dispose();
 		}
 		//----------------------------------------------------------------
 		// スタートボタン

@@ -17,9 +17,9 @@ namespace Cyrato
 	{
 		static Form1Tests()
 		{
-			// record.dat は一時フォルダに置き、チャイムはテストの出力フォルダから読む
+			// record.dat は一時フォルダに置く。作業フォルダはチャイムのないところにする
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME",Path.Combine(Path.GetTempPath(),"AnzanTrainer.Tests"));
-			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+			Directory.SetCurrentDirectory(Path.GetTempPath());
 		}
 
 		//----------------------------------------------------------------
@@ -154,7 +154,7 @@ namespace Cyrato
 				Assert.All(Get<int[]>(f,"nlistQ"),n=>Assert.Equal(0,n));
 				Assert.All(Get<int[,,]>(f,"pointMax").Cast<int>(),p=>Assert.Equal(0,p));
 				Assert.All(Get<DateTime[,,]>(f,"dateTime").Cast<DateTime>(),d=>Assert.Equal(DateTime.MinValue,d));
-				// チャイムは作業フォルダにあること（Mono の Play は見つからないと別スレッドで落ちる）
+				// チャイムは作業フォルダでなくプログラムのフォルダから読むこと（Mono の Play は見つからないと別スレッドで落ちる）
 				foreach (string name in new[]{"hajime","seikai","zannen","shuryo","kiroku"}) {
 					Get<System.Media.SoundPlayer>(f,name).Load();
 				}
@@ -213,6 +213,10 @@ namespace Cyrato
 				// 末尾の 0 は値を変えない
 				Key(f,a[0].ToString()+".00\r");
 				Assert.True(Get<bool[]>(f,"flagQ")[0]);
+				Assert.Equal(5,Get<int>(f,"point"));
+				Assert.Equal(1,Get<int>(f,"count"));
+				// 解いた問題に戻ってもう一度答えても点は増えない
+				Key(f,"-"+a[0].ToString()+"\r");
 				Assert.Equal(5,Get<int>(f,"point"));
 				Assert.Equal(1,Get<int>(f,"count"));
 				// 40 問目の次は 1 問目
