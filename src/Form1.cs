@@ -423,12 +423,12 @@ namespace Cyrato
 		int genNum(int digit)
 		{
 			int min=(int)Math.Pow(10,digit-1);
-			int mix=(int)Math.Pow(10,digit);
+			int max=(int)Math.Pow(10,digit);
 			int num=0;
 			// Rejects 0 and 1, which only a 1-digit draw can hit. For digit=1 the range becomes
 			// 2..9; for two or more digits min is already 10 and the loop runs once.
 			while (num<2) {
-				num=rnd.Next(min,mix);
+				num=rnd.Next(min,max);
 			}
 			return num;
 		}
@@ -485,23 +485,23 @@ namespace Cyrato
 		void genList(int id,int num,int digit)
 		{
 			int min=(int)Math.Pow(10,digit-1);
-			int mix=(int)Math.Pow(10,digit);
+			int max=(int)Math.Pow(10,digit);
 			nlistQ[id]=num;
 			for (int n=0; n<nlistQ[id]; n++) {
-				listQ[id,n]=rnd.Next(min,mix);
+				listQ[id,n]=rnd.Next(min,max);
 			}
 		}
 		void digit1Add(int id,int num,int digit)
 		{
 			if (num<=0) return;
 			int min=(int)Math.Pow(10,digit-1);
-			int mix=(int)Math.Pow(10,digit);
+			int max=(int)Math.Pow(10,digit);
 			// Only terms still at the base width are picked, so each term is widened at most once.
 			// The count must not exceed the terms at that width, or no term qualifies and the loop
 			// never ends.
-			while ((num)>0) {
+			while (num>0) {
 				int n=rnd.Next(0,nlistQ[id]);
-				if (listQ[id,n]>=min && listQ[id,n]<mix) {
+				if (listQ[id,n]>=min && listQ[id,n]<max) {
 					listQ[id,n]=10*listQ[id,n]+rnd.Next(0,10);
 					num-=1;
 				}
@@ -511,12 +511,12 @@ namespace Cyrato
 		{
 			if (num<=0) return;
 			int min=(int)Math.Pow(10,digit-1);
-			int mix=(int)Math.Pow(10,digit);
+			int max=(int)Math.Pow(10,digit);
 			// Runs after digit1Add, so terms already widened by one digit are out of range and
 			// skipped. With {5,3,2,0,0}, two of the five 3-digit terms become 4-digit.
-			while ((num)>0) {
+			while (num>0) {
 				int n=rnd.Next(0,nlistQ[id]);
-				if (listQ[id,n]>=min && listQ[id,n]<mix) {
+				if (listQ[id,n]>=min && listQ[id,n]<max) {
 					listQ[id,n]=100*listQ[id,n]+rnd.Next(0,100);
 					num-=1;
 				}
@@ -527,7 +527,7 @@ namespace Cyrato
 			if (num<=0) return;
 			// Only positive terms are flipped, so a term is negated once; the count must not
 			// exceed the number of terms.
-			while ((num)>0) {
+			while (num>0) {
 				int n=rnd.Next(0,nlistQ[id]);
 				if (listQ[id,n]>0) {
 					listQ[id,n]*=-1;
