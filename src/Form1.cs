@@ -195,7 +195,7 @@ namespace Cyrato
 			toolStripComboBox2.Items.Add("見取り");
 			toolStripComboBox2.SelectedIndex=0;
 			// 入力できるように、KeyPreview（キー入力を受け付ける）をセット
-			KeyPreview=!KeyPreview;
+			KeyPreview=true;
 
 			// チャイム音声データの読み込み
 			string fn=System.AppDomain.CurrentDomain.BaseDirectory;
@@ -232,7 +232,7 @@ namespace Cyrato
 					for (int l=0; l<3; l++) {
 						for (int m=0; m<5; m++) {
 							// The minimum date and zero score mark an empty record slot.
-							dateTime[k,l,m]=DateTime.Parse("0001/1/01 00:00:00");
+							dateTime[k,l,m]=DateTime.MinValue;
 							pointMax[k,l,m]=0;
 						}
 					}
@@ -438,8 +438,7 @@ namespace Cyrato
 		decimal dotAdd(int num,int dot)
 		{
 			// A negative dot gives decimal places: num=47, dot=-2 gives 0.47.
-			decimal ans=num*(decimal)Math.Pow(10,dot);
-			return ans;
+			return num*(decimal)Math.Pow(10,dot);
 		}
 		decimal floor3(decimal ans)
 		{
